@@ -202,9 +202,10 @@ namespace NHHelper
                 }
             }
 
+            IDataReader dataReader = null;
             try
             {
-                IDataReader dataReader = command.ExecuteReader();
+                dataReader = command.ExecuteReader();
                 // Every column of every row is appended to one flat list, so a caller needs the
                 // column count to split rows. Example: 2 rows of 3 columns give 6 items.
                 while (dataReader != null && dataReader.Read())
@@ -222,6 +223,10 @@ namespace NHHelper
             }
             finally
             {
+                if (dataReader != null)
+                {
+                    dataReader.Close();
+                }
                 // Runs whether or not the reader threw; pending session changes are written and
                 // the session cache is emptied, detaching every loaded entity.
                 Session.Flush();
@@ -251,9 +256,10 @@ namespace NHHelper
             }
 
             DataTable table = null;
+            IDataReader dataReader = null;
             try
             {
-                IDataReader dataReader = command.ExecuteReader();
+                dataReader = command.ExecuteReader();
                 if (dataReader != null)
                 {
                     // Columns are taken from the reader's schema before any row is read, so an
@@ -275,6 +281,10 @@ namespace NHHelper
             }
             finally
             {
+                if (dataReader != null)
+                {
+                    dataReader.Close();
+                }
                 Session.Flush();
                 Session.Clear();
             }

@@ -221,8 +221,8 @@ namespace NHHelper
 
 
         /// <summary>
-        /// Copies every public property of the destination type from the source; read-only
-        /// properties make SetValue throw.
+        /// Copies every writable public property of the destination type from the source;
+        /// read-only properties are skipped.
         /// </summary>
         public static void DMN2DMN(object dmnsrc, object dmndest)
         {
@@ -230,7 +230,8 @@ namespace NHHelper
             PropertyInfo[] properties = t2.GetProperties();
             foreach (PropertyInfo p in properties)
             {
-                p.SetValue(dmndest, p.GetValue(dmnsrc, null), null);
+                if (p.CanWrite)
+                    p.SetValue(dmndest, p.GetValue(dmnsrc, null), null);
             }
         }
 

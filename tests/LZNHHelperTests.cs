@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using NHibernate;
 using Xunit;
@@ -89,9 +90,8 @@ namespace NHHelper.Tests
 
             DataTable table = LZNHHelper.DMNListToTable(new List<Item> { DbTests.NewItem("first"), child });
 
-            Assert.Equal(new[] { "Id", "Name", "Created" },
-                new[] { table.Columns[0].ColumnName, table.Columns[1].ColumnName, table.Columns[2].ColumnName });
-            Assert.Equal(3, table.Columns.Count);
+            Assert.Equal(new[] { "Id", "Name", "Created", "Label" },
+                table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("child", table.Rows[1]["Name"]);
             Assert.Empty(LZNHHelper.DMNListToTable(new List<Item>()).Columns);
         }

@@ -13,7 +13,7 @@ namespace NHHelper
         /// <summary>
         /// DTO转换DMN时忽略的属性名称。
         /// </summary>
-        public const string DTO_TO_DMN_IGNORE = "Fbr,Fbrq,Dlzh,Czry,Czmk,Czsj,Shzt,Shsj, Tpbl";
+        public const string DTO_TO_DMN_IGNORE = "Fbr,Fbrq,Dlzh,Czry,Czmk,Czsj,Shzt,Shsj,Tpbl";
 
         private readonly static ILog log = LogManager.GetLogger(typeof(LZNHHelper));
 

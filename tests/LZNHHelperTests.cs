@@ -16,6 +16,7 @@ namespace NHHelper.Tests
             public string Name;
             public DateTime Created;
             public int Parent;
+            public string Tpbl;
         }
 
         [Fact]
@@ -46,6 +47,10 @@ namespace NHHelper.Tests
             Assert.Equal(new DateTime(2020, 5, 6), dmn.Created);
             Assert.Equal("dto-parent", dmn.Parent.Name);
             Assert.False(Db.Session.Contains(dmn.Parent));
+
+            dmn.Tpbl = "kept";
+            LZNHHelper.DTO2DMN(new ItemDto { Tpbl = "dto" }, dmn);
+            Assert.Equal("kept", dmn.Tpbl);
         }
 
         [Fact]
@@ -90,7 +95,7 @@ namespace NHHelper.Tests
 
             DataTable table = LZNHHelper.DMNListToTable(new List<Item> { DbTests.NewItem("first"), child });
 
-            Assert.Equal(new[] { "Id", "Name", "Created", "Label" },
+            Assert.Equal(new[] { "Id", "Name", "Created", "Tpbl", "Label" },
                 table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("child", table.Rows[1]["Name"]);
             Assert.Empty(LZNHHelper.DMNListToTable(new List<Item>()).Columns);

@@ -116,10 +116,11 @@ namespace NHHelper
                     else
                     {
                         // Type mismatch is taken to mean the field holds an id of the related
-                        // entity; it is loaded and a copy assigned. A load failure assigns null,
-                        // but only through the overload using Db; with another db the exception
-                        // propagates.
-                        p.SetValue(dmn, LoadObjectById(p.PropertyType, f.GetValue(dto)), null);
+                        // entity; it is loaded from db and a copy assigned. A load failure assigns
+                        // null, but only through the overload using Db; with another db the
+                        // exception propagates.
+                        p.SetValue(dmn, db == Db.DB ? LoadObjectById(p.PropertyType, f.GetValue(dto))
+                            : LoadObjectById(db, p.PropertyType, f.GetValue(dto)), null);
                     }
                 }
                 else

@@ -51,6 +51,11 @@ namespace NHHelper.Tests
             dmn.Tpbl = "kept";
             LZNHHelper.DTO2DMN(new ItemDto { Tpbl = "dto" }, dmn);
             Assert.Equal("kept", dmn.Tpbl);
+
+            Item corpParent = DbTests.NewItem("dto-corp-parent");
+            DbCorp.TransInsert(corpParent);
+            LZNHHelper.DTO2DMN(DbCorp.DB, new ItemDto { Parent = corpParent.Id }, dmn);
+            Assert.Equal("dto-corp-parent", dmn.Parent.Name);
         }
 
         [Fact]

@@ -292,7 +292,7 @@ namespace NHHelper
                         if (p.PropertyType.Name.IndexOf("IList") == -1
                             && p.PropertyType.Module.Equals(typeof(string).Module))
                         {
-                            r[p.Name] = p.GetValue(dmn, null);
+                            r[p.Name] = p.GetValue(dmn, null) ?? DBNull.Value;
                         }
                     }
                 }
@@ -306,9 +306,9 @@ namespace NHHelper
                 if (p.PropertyType.Name.IndexOf("IList") == -1 &&
                     p.PropertyType.Module.Equals(typeof(string).Module))
                 {
-                    // A Nullable property type cannot be a DataColumn type, so such a property
-                    // makes the column creation throw.
-                    DataColumn c = new DataColumn(p.Name, p.PropertyType);
+                    // A Nullable property type cannot be a DataColumn type, so its underlying
+                    // type is taken.
+                    DataColumn c = new DataColumn(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
                     table.Columns.Add(c);
                 }
             }

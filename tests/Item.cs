@@ -16,6 +16,8 @@ namespace NHHelper.Tests
 
         public virtual Item Parent { get; set; }
 
+        public virtual int? Rank { get; set; }
+
         public virtual string Tpbl { get; set; }
 
         public virtual string Label { get { return "item " + Name; } }

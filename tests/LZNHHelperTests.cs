@@ -97,12 +97,15 @@ namespace NHHelper.Tests
         {
             Item child = DbTests.NewItem("child");
             child.Parent = DbTests.NewItem("parent");
+            child.Rank = 2;
 
             DataTable table = LZNHHelper.DMNListToTable(new List<Item> { DbTests.NewItem("first"), child });
 
-            Assert.Equal(new[] { "Id", "Name", "Created", "Tpbl", "Label" },
+            Assert.Equal(new[] { "Id", "Name", "Created", "Rank", "Tpbl", "Label" },
                 table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("child", table.Rows[1]["Name"]);
+            Assert.Equal(DBNull.Value, table.Rows[0]["Rank"]);
+            Assert.Equal(2, table.Rows[1]["Rank"]);
             Assert.Empty(LZNHHelper.DMNListToTable(new List<Item>()).Columns);
         }
     }

@@ -16,11 +16,11 @@ namespace NHHelper
     {
         private static NHDbList _list = new NHDbList();
 
-        public static DbBase Create(string sesstionKey)
+        public static DbBase Create(string sessionKey)
         {
             // The key names an app setting holding the configuration file path, and also becomes
             // the session key.
-            string nhibernateConfig = ConfigurationManager.AppSettings[sesstionKey];
+            string nhibernateConfig = ConfigurationManager.AppSettings[sessionKey];
             DbBase db = null;
             // AppType must be "Win" or "Web", case-insensitive; a missing or other value makes
             // Enum.Parse throw.
@@ -29,27 +29,27 @@ namespace NHHelper
             switch (dbType)
             {
                 case NHDbType.Web:
-                    db = CreateWeb(nhibernateConfig, sesstionKey);
+                    db = CreateWeb(nhibernateConfig, sessionKey);
                     // Adding after construction means a failing constructor leaves nothing
                     // registered.
                     _list.Add(db);
                     break;
                 case NHDbType.Win:
-                    db = CreateWin(nhibernateConfig, sesstionKey);
+                    db = CreateWin(nhibernateConfig, sessionKey);
                     _list.Add(db);
                     break;
             }
             return db;
         }
 
-        public static DbBase CreateWeb(string nhibernateConfig, string sesstionKey)
+        public static DbBase CreateWeb(string nhibernateConfig, string sessionKey)
         {
-            return new DbWeb(nhibernateConfig, sesstionKey);
+            return new DbWeb(nhibernateConfig, sessionKey);
         }
 
-        public static DbBase CreateWin(string nhibernateConfig, string sesstionKey)
+        public static DbBase CreateWin(string nhibernateConfig, string sessionKey)
         {
-            return new DbWin(nhibernateConfig, sesstionKey);
+            return new DbWin(nhibernateConfig, sessionKey);
         }
     }
 }

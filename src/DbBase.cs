@@ -210,14 +210,10 @@ namespace NHHelper
                 // column count to split rows. Example: 2 rows of 3 columns give 6 items.
                 while (dataReader != null && dataReader.Read())
                 {
-                    
                     int count = dataReader.FieldCount;
-                    object obj = null;
                     for (int i = 0; i < count; i++)
                     {
-                        obj = new object();
-                        obj = dataReader.GetValue(i);
-                        result.Add(obj);
+                        result.Add(dataReader.GetValue(i));
                     }
                 }
             }

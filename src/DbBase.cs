@@ -79,9 +79,8 @@ namespace NHHelper
                 Session.SaveOrUpdate(item);
                 trans.Commit();
             }
-            catch (Exception ex)
+            catch
             {
-                ex.ToString();
                 trans.Rollback();
                 throw;
             }

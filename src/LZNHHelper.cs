@@ -180,9 +180,8 @@ namespace NHHelper
             {
                 result = LoadObjectById(Db.DB, type, id);
             }
-            catch (Exception ex)
+            catch
             {
-                ex.ToString();
                 result = null;
             }
 

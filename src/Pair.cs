@@ -8,7 +8,7 @@ namespace NHHelper
     [Serializable]
     public class Pair
     {
-        #region Filed
+        #region Fields
         private string _name;
         private object _value;
         #endregion
